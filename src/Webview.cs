@@ -7,6 +7,8 @@ using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Mobile.Views.OsmWebview), typeof(Mobile.Droid.Webview))]
+
 namespace Mobile.Droid
 {
     public class Webview : WebViewRenderer, IWebViewDelegate
