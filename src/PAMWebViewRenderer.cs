@@ -11,6 +11,8 @@ using Mobile.Views;
 using Mobile;
 using Com.Payactiv.Aar;
 
+[assembly: ExportRenderer(typeof(PAMWebView), typeof(Mobile.Droid.PAMWebViewRenderer))]
+
 namespace Mobile.Droid
 {
     public class PAMWebViewRenderer : WebViewRenderer
@@ -87,7 +89,7 @@ namespace Mobile.Droid
                 ViewGroup parentView = (ViewGroup)droidWebView.Parent;
                 if (parentView != null)
                 {
-                    ((ViewGroup)Control).RemoveView(droidWebView);
+                    parentView.RemoveView(droidWebView);
                 }
                 ((ViewGroup)droidWebView).RemoveAllViews();
                 droidWebView = null;
