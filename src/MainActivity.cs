@@ -166,7 +166,6 @@ namespace Mobile.Droid
 			}
 			else
 			{
-				Popup.SendBackPressed(base.OnBackPressed);
 				// Do something if there are not any pages in the `PopupStack`
 			}
 		}
