@@ -65,13 +65,14 @@ namespace Mobile.Droid
                 {
                     for (int i = 0; i < cookieSingle.Length; i++)
                     {
-                        if (cookieSingle[i].StartsWith(" refresh="))
+                        cookieSingle[i] = cookieSingle[i].Trim();
+                        if (cookieSingle[i].StartsWith("refresh="))
                         {
-                            Constants.ACCESS_REFRESH_TOKEN_KEY = cookieSingle[i].Substring(cookieSingle[i].LastIndexOf('=') + 1);
+                            Constants.ACCESS_REFRESH_TOKEN_KEY = cookieSingle[i].Substring(cookieSingle[i].IndexOf('=') + 1);
                         }
-                        else if (cookieSingle[i].StartsWith(" token="))
+                        else if (cookieSingle[i].StartsWith("token="))
                         {
-                            Constants.ACCESS_TOKEN_KEY = cookieSingle[i].Substring(cookieSingle[i].LastIndexOf('=') + 1);
+                            Constants.ACCESS_TOKEN_KEY = cookieSingle[i].Substring(cookieSingle[i].IndexOf('=') + 1);
                         }
                     }
                     Constants.COOKIE_STRING = cookieString;

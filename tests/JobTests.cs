@@ -45,6 +45,11 @@ namespace Tests
 			Assert.Equal("abc", Constants.ACCESS_TOKEN_KEY);
 			Assert.Equal("def", Constants.ACCESS_REFRESH_TOKEN_KEY);
 			Assert.Equal("session=s1; token=abc; refresh=def", Constants.COOKIE_STRING);
+
+			// The first cookie has no leading space, and a value may hold '='.
+			Run("go https://sso.example/", "cookie token=ab=", "cookie refresh=de==");
+			Assert.Equal("ab=", Constants.ACCESS_TOKEN_KEY);
+			Assert.Equal("de==", Constants.ACCESS_REFRESH_TOKEN_KEY);
 		}
 
 		[Fact]
