@@ -127,10 +127,6 @@ namespace Mobile.Droid
 						string title = payload[1].Value.ToString();
 
 						System.Console.WriteLine("OnNotificationOpened - Notification Title: {0} - Message: {1}", title, body);
-						if (!string.IsNullOrEmpty(body) && !string.IsNullOrEmpty(title))
-						{
-							ShowNotification(title, body);
-						}
 					}
 
 					var payloadJson = JsonConvert.SerializeObject(p.Data);

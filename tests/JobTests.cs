@@ -118,11 +118,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TappedNotificationIsShownAndReachesThePlugin()
+		public void TappedNotificationReachesThePluginAndIsNotPostedAgain()
 		{
 			NotificationManagerCompat.Shown.Clear();
 			Run("tap {\"body\":\"Pay is ready\",\"title\":\"Payday\"}");
-			Assert.Equal("Payday", NotificationManagerCompat.Shown[100].Title);
+			Assert.Empty(NotificationManagerCompat.Shown);
 			Assert.Equal("payactiv.didReceiveNotificationResponse(\"{\\\"body\\\":\\\"Pay is ready\\\",\\\"title\\\":\\\"Payday\\\"}\")", Handed);
 		}
 
