@@ -63,6 +63,11 @@ namespace Mobile.Droid
 		internal static readonly string CHANNEL_ID = "briravan_notification_channel";
 		internal static readonly int NOTIFICATION_ID = 100;
 
+		// Kept so that OnDestroy can take them off the static push plugin again.
+		FirebasePushNotificationDataEventHandler notificationReceived;
+		FirebasePushNotificationResponseEventHandler notificationOpened;
+		FirebasePushNotificationTokenEventHandler tokenRefresh;
+
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			Activity activity = this;
@@ -92,7 +97,7 @@ namespace Mobile.Droid
 				if (DeviceInfo.DeviceType == DeviceType.Physical)
 					FirebasePushNotificationManager.Initialize(this, false, true, true);
 
-				CrossFirebasePushNotification.Current.OnNotificationReceived += (s, p) =>
+				CrossFirebasePushNotification.Current.OnNotificationReceived += notificationReceived = (s, p) =>
 				{
 					// The first data entry is taken as the body and the second as the title. With
 					// fewer than two entries no local notification is shown, but the whole payload
@@ -117,7 +122,7 @@ namespace Mobile.Droid
 					JSWebviewInterface.WillPresentForegroundNotification(payloadJson);
 				};
 
-				CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>
+				CrossFirebasePushNotification.Current.OnNotificationOpened += notificationOpened = (s, p) =>
 				{
 					var payload = p.Data.ToArray();
 
@@ -137,7 +142,7 @@ namespace Mobile.Droid
 				};
 
 				// The plugin gets every refreshed token, not just the first.
-				CrossFirebasePushNotification.Current.OnTokenRefresh += (s, p) =>
+				CrossFirebasePushNotification.Current.OnTokenRefresh += tokenRefresh = (s, p) =>
 				{
 					System.Console.WriteLine("FCM Token: {0}", p.Token.ToString());
 
@@ -151,6 +156,14 @@ namespace Mobile.Droid
 			{
 				Crashes.TrackError(ex);
 			}
+		}
+
+		protected override void OnDestroy()
+		{
+			CrossFirebasePushNotification.Current.OnNotificationReceived -= notificationReceived;
+			CrossFirebasePushNotification.Current.OnNotificationOpened -= notificationOpened;
+			CrossFirebasePushNotification.Current.OnTokenRefresh -= tokenRefresh;
+			base.OnDestroy();
 		}
 
 		public override void OnBackPressed()

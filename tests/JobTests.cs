@@ -127,11 +127,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void NewTokenIsStoredAndReachesThePlugin()
+		public void NewTokenIsStoredAndReachesThePluginOnceAfterARelaunch()
 		{
-			Run("token t1");
+			var phone = Run("token t1");
 			Assert.Equal("t1", Constants.FCM_TOKEN_PREFERENCE_KEY);
 			Assert.Equal("payactiv.didReceiveRegistrationToken(\"t1\")", Handed);
+
+			// Every activity still open hands the token on; the one that back closed no longer does.
+			var handed = MainActivity.payactivPluginInstance.Handed.Count;
+			phone.Handle("back");
+			Run("token t2");
+			Assert.Equal(handed, MainActivity.payactivPluginInstance.Handed.Count);
 		}
 
 		[Fact]

@@ -208,6 +208,11 @@ namespace Android.App
 		{
 			IsFinishing = true;
 			Console.WriteLine("app closed");
+			OnDestroy();
+		}
+
+		protected virtual void OnDestroy()
+		{
 		}
 
 		public Permission CheckSelfPermission(string permission) => granted.Contains(permission) ? Permission.Granted : Permission.Denied;

@@ -9,7 +9,16 @@ using Android.Content;
 
 namespace Plugin.FirebasePushNotification
 {
+	public delegate void FirebasePushNotificationDataEventHandler(object source, FirebasePushNotificationDataEventArgs e);
+	public delegate void FirebasePushNotificationResponseEventHandler(object source, FirebasePushNotificationResponseEventArgs e);
+	public delegate void FirebasePushNotificationTokenEventHandler(object source, FirebasePushNotificationTokenEventArgs e);
+
 	public class FirebasePushNotificationDataEventArgs : EventArgs
+	{
+		public IDictionary<string, object> Data { get; set; }
+	}
+
+	public class FirebasePushNotificationResponseEventArgs : EventArgs
 	{
 		public IDictionary<string, object> Data { get; set; }
 	}
@@ -21,13 +30,13 @@ namespace Plugin.FirebasePushNotification
 
 	public class FirebasePushNotification
 	{
-		public event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationReceived;
-		public event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationOpened;
-		public event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh;
+		public event FirebasePushNotificationDataEventHandler OnNotificationReceived;
+		public event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
+		public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
 
 		public void Receive(IDictionary<string, object> data) => OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs { Data = data });
 
-		public void Open(IDictionary<string, object> data) => OnNotificationOpened?.Invoke(this, new FirebasePushNotificationDataEventArgs { Data = data });
+		public void Open(IDictionary<string, object> data) => OnNotificationOpened?.Invoke(this, new FirebasePushNotificationResponseEventArgs { Data = data });
 
 		public void RefreshToken(string token) => OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs { Token = token });
 	}
