@@ -2,10 +2,7 @@ using System;
 using Java.Interop;
 using Android.Webkit;
 using Microsoft.AppCenter.Crashes;
-using Xamarin.Forms.Platform.Android;
-using WebView = Xamarin.Forms.WebView;
 using Android.Content.PM;
-using static Android.Provider.Settings;
 
 namespace Mobile.Droid
 {
@@ -33,13 +30,9 @@ namespace Mobile.Droid
 
 			if (HybridWebViewMainRenderer != null && HybridWebViewMainRenderer.TryGetTarget(out hybridWebViewRenderer))
 			{
-				var msg = data;
+				var element = (Views.OsmWebview)hybridWebViewRenderer.Element;
 
-				var enhybridWebViewRenderer = ((VisualElementRenderer<WebView>)hybridWebViewRenderer);
-
-				var element = (Views.OsmWebview)enhybridWebViewRenderer.Element;
-
-				element.InvokeAction(msg);
+				element.InvokeAction(data);
 			}
 		}
 	}

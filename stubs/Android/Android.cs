@@ -34,13 +34,6 @@ namespace Android.Runtime
 	}
 }
 
-namespace Android.Provider
-{
-	public class Settings
-	{
-	}
-}
-
 namespace Android.OS
 {
 	public class Bundle
