@@ -70,13 +70,12 @@ namespace Mobile.Droid
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
-			Activity activity = this;
 			bool hasForTest = false;
 			// Static so that intent and permission callbacks can reach the plugin. It is replaced
 			// every time the activity is created.
-			payactivPluginInstance = new JSWebviewInterface(activity, hasForTest);
+			payactivPluginInstance = new JSWebviewInterface(this, hasForTest);
 
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				FirebasePushNotificationManager.DefaultNotificationChannelId = CHANNEL_ID;
 				FirebasePushNotificationManager.DefaultNotificationChannelName = "General";
@@ -217,7 +216,6 @@ namespace Mobile.Droid
 				{
 					payactivPluginInstance.ProcessOnNewIntent(data);
 				}
-				data = null;
 			}
 			catch (Exception e)
 			{
@@ -231,7 +229,7 @@ namespace Mobile.Droid
 			string[] requiredPermissions = new string[] { Android.Manifest.Permission.PostNotifications };
 			// POST_NOTIFICATIONS is a runtime permission only from API 33, so earlier versions
 			// return here.
-			if ((int)Android.OS.Build.VERSION.SdkInt < 33)
+			if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu)
 			{
 				return;
 			}

@@ -42,6 +42,7 @@ namespace Android.OS
 
 	public enum BuildVersionCodes
 	{
+		Lollipop = 21,
 		S = 31,
 		Tiramisu = 33,
 	}
