@@ -91,7 +91,7 @@ namespace Mobile.Droid
                 {
                     parentView.RemoveView(droidWebView);
                 }
-                ((ViewGroup)droidWebView).RemoveAllViews();
+                droidWebView.RemoveAllViews();
                 droidWebView = null;
                 
             }
